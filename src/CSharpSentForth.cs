@@ -2,8 +2,10 @@ using System;
 using System.Collections.Generic;
 using System.Drawing;
 using System.Drawing.Drawing2D;
+using System.IO;
 using System.Linq;
 using System.Windows.Forms;
+using System.Xml.Serialization;
 
 namespace SentForth
 {
@@ -225,6 +227,9 @@ new[]{"Share a meal with a family in need.","Help someone reach a welcoming home
             // Bank starts at 5, one completed Campaign mission makes 6, and Read the Road costs 2,
             // leaving 4.
             s.Game.End(); s.Credit(); s.Credit(); A(s.Bank == 6 && s.CampaignRuns == 1, "credit once"); A(s.Buy(0) && s.Bank == 4 && !s.Buy(0), "purchase");
+            // Save and LoadSession write and read the Session with this serializer.
+            p = Journey.Practice(); p.Commit(new List<int> { 0, 1, 2, 3 }); s = new Session { Game = p }; var xml = new XmlSerializer(typeof(Session)); var saved = new MemoryStream(); xml.Serialize(saved, s); saved.Position = 0; var r = (Session)xml.Deserialize(saved);
+            A(r.Bank == s.Bank && r.Game.Pack.Select(c => c.Label).SequenceEqual(p.Pack.Select(c => c.Label)) && r.Game.Completed.Count == 1 && r.Game.Target == 14, "save round trip");
         }
     }
 
