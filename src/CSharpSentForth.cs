@@ -230,6 +230,7 @@ new[]{"Share a meal with a family in need.","Help someone reach a welcoming home
             // Save and LoadSession write and read the Session with this serializer.
             p = Journey.Practice(); p.Commit(new List<int> { 0, 1, 2, 3 }); s = new Session { Game = p }; var xml = new XmlSerializer(typeof(Session)); var saved = new MemoryStream(); xml.Serialize(saved, s); saved.Position = 0; var r = (Session)xml.Deserialize(saved);
             A(r.Bank == s.Bank && r.Game.Pack.Select(c => c.Label).SequenceEqual(p.Pack.Select(c => c.Label)) && r.Game.Completed.Count == 1 && r.Game.Target == 14, "save round trip");
+            using (var rules = typeof(Tests).Assembly.GetManifestResourceStream("rules.txt")) A(rules != null && rules.Length > 0, "rules text embedded");
         }
     }
 
