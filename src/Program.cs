@@ -19,7 +19,7 @@ namespace SentForth
         Label state, mission, requirements, preview, message, scouts, saveStatus;
         Image art, background;
         Stream artStream, backgroundStream;
-        bool building;
+        bool building, unreadable, backedUp;
         string path = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "Veltarel", "SentForth", "session.xml");
 
         Color cream = Color.FromArgb(243, 232, 207);
@@ -121,14 +121,15 @@ namespace SentForth
         /// A save is used only if it has 12 Owned and 12 DayBuild entries and a non-negative bank.
         /// Anything else returns null and a fresh Session takes its place.
         /// </summary>
-        Session LoadSession() { try { if (File.Exists(path)) using (var s = File.OpenRead(path)) { var loaded = (Session)new XmlSerializer(typeof(Session)).Deserialize(s); if (loaded.Owned.Length == 12 && loaded.DayBuild.Length == 12 && loaded.Bank >= 0) return loaded; } } catch (Exception e) { MessageBox.Show("Your save could not be opened. It will be kept as a backup when the next save is written.\n" + e.Message, "Save recovery"); } return null; }
+        Session LoadSession() { try { if (File.Exists(path)) using (var s = File.OpenRead(path)) { var loaded = (Session)new XmlSerializer(typeof(Session)).Deserialize(s); if (loaded.Owned.Length == 12 && loaded.DayBuild.Length == 12 && loaded.Bank >= 0) return loaded; } } catch (Exception e) { unreadable = true; MessageBox.Show("Your save could not be opened. It will be kept as a backup when the next save is written.\n" + e.Message, "Save recovery"); } return null; }
         /// <summary>
         /// The session is written to a temporary file first, then swapped in. File.Replace keeps
         /// the previous file as .bak, which is how an unreadable save survives as a backup. Move is
         /// used on the first save because Replace needs an existing target. Failures go to the
-        /// status label instead of throwing.
+        /// status label instead of throwing. Once an unreadable save is the .bak, later saves
+        /// replace without a backup so that it is not overwritten.
         /// </summary>
-        void Save() { try { Directory.CreateDirectory(Path.GetDirectoryName(path)); var tmp = path + ".tmp"; using (var s = File.Create(tmp)) new XmlSerializer(typeof(Session)).Serialize(s, session); if (File.Exists(path)) File.Replace(tmp, path, path + ".bak"); else File.Move(tmp, path); if (saveStatus != null) saveStatus.Text = "Progress saved on this PC.  |  Scroll down if controls extend below the window."; } catch (Exception e) { if (saveStatus != null) saveStatus.Text = "Save unavailable: " + e.Message; } }
+        void Save() { try { Directory.CreateDirectory(Path.GetDirectoryName(path)); var tmp = path + ".tmp"; using (var s = File.Create(tmp)) new XmlSerializer(typeof(Session)).Serialize(s, session); if (File.Exists(path)) File.Replace(tmp, path, backedUp ? null : path + ".bak"); else File.Move(tmp, path); backedUp = unreadable; if (saveStatus != null) saveStatus.Text = "Progress saved on this PC.  |  Scroll down if controls extend below the window."; } catch (Exception e) { if (saveStatus != null) saveStatus.Text = "Save unavailable: " + e.Message; } }
 
         void Render()
         {
