@@ -223,10 +223,19 @@ new[]{"Share a meal with a family in need.","Help someone reach a welcoming home
             p = Journey.Practice(); p.Enabled[11] = true; A(p.Ability(11, new List<int>()) && p.Value(p.Pack[3]) == 3, "passage"); A(!p.Ability(11, new List<int>()), "once only");
             p = Journey.Practice(); p.Enabled[9] = true; A(p.Ability(9, new List<int> { 0 }, 1) && p.Value(p.Pack[0]) == 3, "measure");
             p = Journey.Practice(); p.Enabled[10] = true; A(p.Ability(10, new List<int> { 0 }) && p.Count(new[] { 0, 1, 2 }) == 4, "extra hands");
+            // Repack returns 2♠ under Supply and draws 7♥. Find Another Route then swaps 4♣ for 3♦,
+            // so K♥ needs 13 + 3.
+            p = Journey.Practice(); p.Enabled[6] = p.Enabled[7] = true; A(p.Ability(6, new List<int> { 0 }) && p.Pack[0].Label == "7♥" && p.Supply.Last().Label == "2♠", "repack");
+            A(p.Ability(7, new List<int>(), 0) && p.Target == 16 && p.Road.Last().Label == "4♣", "another route");
+            p = Journey.Practice(); p.Enabled[4] = p.Enabled[5] = true; p.Commit(new List<int> { 0, 1, 2, 3 }); A(p.Difficulty == 1 && p.Value(new Card(1, 1)) == 1 && p.Value(new Card(1, 1) { High = true }) == 11, "errands and aces");
+            A(Journey.Start("Campaign", Enumerable.Range(0, 12).Select(i => i == 3).ToArray(), false).Pack.Count == 7, "pack wisely");
+            // Too few cards are refused; a wrong total spends the four cards, K♥ and 4♣.
+            p = Journey.Practice(); A(!p.Commit(new List<int> { 0, 1, 2 }) && p.Commit(new List<int> { 0, 1, 2, 4 }) && p.Completed.Count == 0 && p.Spent.Count == 6, "missed mission");
             var s = new Session(); s.Game = Journey.Practice(); s.Game.Mode = "Campaign"; s.Game.Completed.Add(new Card(0, 11));
             // Bank starts at 5, one completed Campaign mission makes 6, and Read the Road costs 2,
             // leaving 4.
             s.Game.End(); s.Credit(); s.Credit(); A(s.Bank == 6 && s.CampaignRuns == 1, "credit once"); A(s.Buy(0) && s.Bank == 4 && !s.Buy(0), "purchase");
+            A(s.Log.Count == 1 && s.Log[0].EndsWith("| Campaign | 1/12 | +1 XP"), "journey log");
             // Save and LoadSession write and read the Session with this serializer.
             p = Journey.Practice(); p.Commit(new List<int> { 0, 1, 2, 3 }); s = new Session { Game = p }; var xml = new XmlSerializer(typeof(Session)); var saved = new MemoryStream(); xml.Serialize(saved, s); saved.Position = 0; var r = (Session)xml.Deserialize(saved);
             A(r.Bank == s.Bank && r.Game.Pack.Select(c => c.Label).SequenceEqual(p.Pack.Select(c => c.Label)) && r.Game.Completed.Count == 1 && r.Game.Target == 14, "save round trip");
