@@ -168,14 +168,14 @@ namespace SentForth
             // Practice.
             if (g == null) { preview.Text = "Choose Campaign for lasting training, or Mission Day for a standalone game."; actions.Controls.Add(Btn("Start Campaign", () => Start("Campaign", false), true)); actions.Controls.Add(Btn("Practice the Two-Mission Example", () => Start("Practice", false), true)); }
             else if (g.Over) { session.Credit(); preview.Text = g.Mode == "Campaign" ? "Earned " + g.Completed.Count + " Experience. Bank: " + session.Bank + ". Spend it on Campaign Training before your next journey." : "Standalone and practice games do not change campaign Experience."; actions.Controls.Add(Btn("New Journey", ChooseJourney, true)); actions.Controls.Add(Btn("Campaign Training", () => Training(false), true)); }
-            else { var id = selected.OrderBy(x => x).ToList(); int count = g.Count(id), total = g.Total(id); preview.Text = "SELECTED: " + count + " / " + g.Difficulty + " cards     CONTRIBUTION: " + total + " / " + g.Target + (count >= g.Difficulty && total == g.Target ? "  ✓ READY TO COMPLETE" : string.Empty); actions.Controls.Add(Btn("Commit Selected Cards", Commit, count >= g.Difficulty)); actions.Controls.Add(Btn("Clear Selection", () => { selected.Clear(); Render(); }, true)); actions.Controls.Add(Btn("End Journey", End, true));
+            else { var sel = selected.OrderBy(x => x).ToList(); int count = g.Count(sel), total = g.Total(sel); preview.Text = "SELECTED: " + count + " / " + g.Difficulty + " cards     CONTRIBUTION: " + total + " / " + g.Target + (count >= g.Difficulty && total == g.Target ? "  ✓ READY TO COMPLETE" : string.Empty); actions.Controls.Add(Btn("Commit Selected Cards", Commit, count >= g.Difficulty)); actions.Controls.Add(Btn("Clear Selection", () => { selected.Clear(); Render(); }, true)); actions.Controls.Add(Btn("End Journey", End, true));
                     // Ace toggle, shown only with ability 4 and exactly one Ace selected. An Ace
                     // that has already been measured keeps its value for this attempt.
-                    if (g.Enabled[4] && id.Count == 1 && g.Pack[id[0]].V == 1) { int ix = id[0]; actions.Controls.Add(Btn("Ace: use " + (g.Pack[ix].High ? "1" : "11"), () => { if (g.MeasureId == g.Pack[ix].Id) { MessageBox.Show("Choose Ace values before using Measure Carefully. This Ace's value is now fixed for this attempt."); return; } g.Pack[ix].High = !g.Pack[ix].High; Save(); Render(); }, true)); }
+                    if (g.Enabled[4] && sel.Count == 1 && g.Pack[sel[0]].V == 1) { int ix = sel[0]; actions.Controls.Add(Btn("Ace: use " + (g.Pack[ix].High ? "1" : "11"), () => { if (g.MeasureId == g.Pack[ix].Id) { MessageBox.Show("Choose Ace values before using Measure Carefully. This Ace's value is now fixed for this attempt."); return; } g.Pack[ix].High = !g.Pack[ix].High; Save(); Render(); }, true)); }
                     // Abilities 6 to 11 are the active ones, matching the "passive" label for
                     // indices below 6 in Training. Each button is enabled only while the journey
                     // reports it ready.
-                    for (int i = 6; i < 12; i++) if (g.Enabled[i]) { int id2 = i; abilities.Controls.Add(Btn(Rules.Skills[i].Name + (g.Used[i] ? " (spent)" : string.Empty), () => UseAbility(id2), g.Ready(i))); }
+                    for (int i = 6; i < 12; i++) if (g.Enabled[i]) { int id = i; abilities.Controls.Add(Btn(Rules.Skills[i].Name + (g.Used[i] ? " (spent)" : string.Empty), () => UseAbility(id), g.Ready(i))); }
                     if (!g.CanAttempt) preview.Text += "\nNot enough usable cards. Try an available preparation ability, or End Journey."; }
             message.Text = g == null ? "A real-card adventure, now with automatic counting. Nothing in the game measures salvation or God's favor." : g.Message;
             // The flag is cleared before Fit and Save. Every render saves, so the file reflects
@@ -262,7 +262,7 @@ namespace SentForth
         /// Confirmation is asked only when the total misses the target. The selection is cleared
         /// only if the commit goes through.
         /// </summary>
-        void Commit() { Journey g = session.Game; List<int> id = selected.OrderBy(i => i).ToList(); if (g.Total(id) != g.Target && MessageBox.Show(this, "This total does not exactly match the target. The mission will be missed and the selected cards spent. Continue?", "Confirm missed mission", MessageBoxButtons.YesNo, MessageBoxIcon.Warning) != DialogResult.Yes) return; if (g.Commit(id)) { selected.Clear(); session.Credit(); Render(); } }
+        void Commit() { Journey g = session.Game; List<int> sel = selected.OrderBy(i => i).ToList(); if (g.Total(sel) != g.Target && MessageBox.Show(this, "This total does not exactly match the target. The mission will be missed and the selected cards spent. Continue?", "Confirm missed mission", MessageBoxButtons.YesNo, MessageBoxIcon.Warning) != DialogResult.Yes) return; if (g.Commit(sel)) { selected.Clear(); session.Credit(); Render(); } }
         void End() { if (MessageBox.Show(this, "End this journey now? Completed campaign missions still earn Experience.", "End journey", MessageBoxButtons.YesNo) != DialogResult.Yes) return; session.Game.End(); session.Credit(); selected.Clear(); Render(); }
 
         void UseAbility(int id)
