@@ -249,9 +249,9 @@ new[]{"Share a meal with a family in need.","Help someone reach a welcoming home
         public CardButton() { Size = new Size(124, 156); Margin = new Padding(5); FlatStyle = FlatStyle.Flat; Font = new Font("Segoe UI", 12F); }
         protected override void OnPaint(PaintEventArgs e)
         {
-            Graphics g = e.Graphics; g.SmoothingMode = SmoothingMode.AntiAlias; Color p = Color.FromArgb(246, 236, 213), d = Color.FromArgb(36, 56, 53), r = Color.FromArgb(127, 53, 44), teal = Color.FromArgb(32, 65, 65), gold = Color.FromArgb(234, 181, 70);
+            Graphics g = e.Graphics; g.SmoothingMode = SmoothingMode.AntiAlias; Color face = Color.FromArgb(246, 236, 213), empty = Color.FromArgb(36, 56, 53), red = Color.FromArgb(127, 53, 44), teal = Color.FromArgb(32, 65, 65), gold = Color.FromArgb(234, 181, 70);
             // Diamonds and hearts are drawn in red ink, the other suits in teal.
-            using (Brush b = new SolidBrush(Card == null ? d : p)) g.FillRectangle(b, ClientRectangle); Color ink = Card != null && (Card.S == 2 || Card.S == 3) ? r : teal;
+            using (Brush b = new SolidBrush(Card == null ? empty : face)) g.FillRectangle(b, ClientRectangle); Color ink = Card != null && (Card.S == 2 || Card.S == 3) ? red : teal;
             using (Brush b = new SolidBrush(ink)) g.FillRectangle(b, 0, 0, Width, 45);
             using (Font f = new Font("Segoe UI", 23F, FontStyle.Bold)) TextRenderer.DrawText(g, Card == null ? "—" : Card.Label, f, new Rectangle(6, 3, Width - 12, 40), Color.White, TextFormatFlags.HorizontalCenter | TextFormatFlags.VerticalCenter);
             if (Card != null)
